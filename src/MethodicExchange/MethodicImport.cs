@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Serialization;
+using ICSharpCode.SharpZipLib.Zip;
+using Microsoft.Win32;
+using MethodicCreationLib.ViewModel;
+using tables = DataAccess.Entities.DatabaseClasses;
+using DataAccess.Entities;
+using CommonLib;
+using MethodicDescriptionLib;
+using System.Windows;
+
+namespace MethodicCreationLib.MethodicExchange
+{
+    public class MethodicImport
+    {
+        private static void CheckForFullInfo(MethodicDescription md)
+        {
+            if (md.MethodicGroup == null)
+            {
+                throw new Exception("Methodic Group not set in methodic description");
+            }
+            
+            if (md.MethodicCmptGroup == null)
+            {
+                throw new Exception("Methodic Compatibility Group not set in methodic description");
+            }
+
+            if (md.MethodicCmptGroup.AnalisysTemplate == null)
+            {
+                throw new Exception("Analisys Template not set in methodic description");
+            }
+        }
+
+        public static bool ImportMethodic()
+        {
+            OpenFileDialog ofd = new OpenFileDialog();
+            ofd.DefaultExt = "mca";
+            ofd.Filter = "Файлы методик|*.mca";
+            ofd.AddExtension = true;
+            if (ofd.ShowDialog() == true)
+            {
+                try
+                {
+                    return ImportMethodic(ofd.FileName);
+                }
+                catch (Exception e)
+                {
+                    new UnknownException(e);
+                }
+            }
+            return false;
+        }
+
+        public static bool ImportMethodic(string methodicFile)
+        {
+            try
+            {
+                ControlLibrary.Popups.ProgressBarDialog.Show();
+                using (FileStream fileStream = new FileStream(methodicFile, FileMode.Open))
+                {
+                    using (ZipInputStream zipInputStream = new ZipInputStream(fileStream))
+                    {
+                        ZipEntry entry;
+                        MethodicDescription methodicDescription = null;
+                        FilterFunctionDescription filterDescription = null;
+                        List<ZipEntry> readedEntries = new List<ZipEntry>();//все записи, которые прочитали, но не знаем что с ними.
+                        while ((entry = zipInputStream.GetNextEntry()) != null)
+                        {
+                            if (entry.Name == Path.GetFileNameWithoutExtension(methodicFile) + ".xml")
+                            {
+                                XmlSerializer s = new XmlSerializer(typeof(MethodicDescriptionLib.MethodicDescription));
+                                methodicDescription = (MethodicDescription)s.Deserialize(zipInputStream);
+                                CheckForFullInfo(methodicDescription);
+                                //успешно считали описание. Переводим к следующей записи и всё
+                                break;
+                            }
+                            readedEntries.Add(entry);
+                        }
+
+                        if (methodicDescription != null)
+                        {
+                            var enumerator = readedEntries.GetEnumerator();
+                            if (enumerator.MoveNext())
+                            {
+                                entry = enumerator.Current;
+                            }
+                            else
+                            {
+                                entry = zipInputStream.GetNextEntry();
+                            }
+                            while (entry != null)
+                            {
+                                if (entry.Name == "FilterFunctions")
+                                {
+                                    filterDescription = ImportFilterFunctionForMethodic(entry.Name, zipInputStream, methodicDescription);
+                                }
+                                else if (entry.Name == methodicDescription.MethodicCmptGroup.AnalisysTemplate.FileName)
+                                {
+                                }
+                                else if (entry.Name == methodicDescription.ResultCalculationFunction.FileName)
+                                {
+                                }
+                                else if (entry.Name == "Biomaterials")
+                                {
+                                    ImportBiomaterialsForMethodic(zipInputStream, methodicDescription);
+                                }
+                                else if (entry.Name == methodicDescription.PrintTemplateFileName1)
+                                {
+                                }
+                                else if (entry.Name == methodicDescription.PrintTemplateFileName2)
+                                {
+                                }
+
+                                if (enumerator.MoveNext())
+                                {
+                                    entry = enumerator.Current;
+                                }
+                                else
+                                {
+                                    entry = zipInputStream.GetNextEntry();
+                                }
+                            }
+
+                            ControlLibrary.Popups.ProgressBarDialog.Hide();
+                        }
+                    }
+                    //закрываем потоки..
+                }
+                ControlLibrary.Popups.ProgressBarDialog.Hide();
+            }
+            catch (Exception e)
+            {
+				ControlLibrary.Popups.ProgressBarDialog.Hide();
+				MessageBox.Show("Произошла ошибка при иморте методики", "Ошибка", MessageBoxButton.OK,MessageBoxImage.Hand);
+				new UnknownException(e);
+            }
+
+            
+            return false;
+        }
+
+        private static void ImportMethodic(MethodicDescriptionLib.MethodicDescription md)
+        {
+        }
+
+        private static void ImportBiomaterialsForMethodic(Stream archive, MethodicDescription methodic)
+        {
+            XmlSerializer S = new XmlSerializer(typeof(List<MethodicDescriptionLib.BiomaterialDescription>));
+            List<MethodicDescriptionLib.BiomaterialDescription> list = null;
+            list = (List<MethodicDescriptionLib.BiomaterialDescription>)S.Deserialize(archive);
+            Dictionary<long, MethodicDescriptionLib.BiomaterialDescription> dict = new Dictionary<long, MethodicDescriptionLib.BiomaterialDescription>();
+            foreach (var bd in list)
+            {
+                dict.Add(bd.Id, bd);
+            }
+            foreach (var id in methodic.BiomaterialIds)
+            {
+                if (dict.ContainsKey(id))
+                {
+                    methodic.Biomaterials.Add(dict[id]);
+                }
+            }
+        }
+
+        private static FilterFunctionDescription ImportFilterFunctionForMethodic(string entryName, Stream archive, MethodicDescription methodic)
+        {
+            if (!methodic.IdFilterFunction.HasValue) return null;
+            string outputFolder = Path.Combine(Path.GetTempPath(), "MCTempFilterFunctionsDir");
+            if (Directory.Exists(outputFolder))
+                Directory.Delete(outputFolder, true);
+            Directory.CreateDirectory(outputFolder);
+            string outputFilePath = Path.Combine(outputFolder, entryName);
+
+            using (FileStream streamWriter = new FileStream(outputFilePath, FileMode.Create))
+            {
+                byte[] DataBuffer = new byte[2048];
+                int size;
+                do
+                {
+                    size = archive.Read(DataBuffer, 0, DataBuffer.Length);
+                    streamWriter.Write(DataBuffer, 0, size);
+                } while (size > 0);
+            }
+
+            using (var file = new FileStream(outputFilePath, FileMode.Open))
+            using (ZipInputStream zipInputStream = new ZipInputStream(file))
+            {
+                ZipEntry entry;
+                while ((entry = zipInputStream.GetNextEntry()) != null)
+                {
+                    if (entry.Name.EndsWith(".xml"))
+                    {
+                        XmlSerializer S = new XmlSerializer(typeof(FilterFunctionDescription));
+                        FilterFunctionDescription ffd = (FilterFunctionDescription)S.Deserialize(zipInputStream);
+                        if (ffd.Id == methodic.IdFilterFunction.Value)
+                            return ffd;
+                    }
+                }
+            }
+            File.Delete(outputFilePath);
+            Directory.Delete(outputFolder, true);
+            return null;
+        }
+    }
+}

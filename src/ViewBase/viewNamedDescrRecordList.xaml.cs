@@ -1,0 +1,23 @@
+using System.Windows;
+using System.Windows.Controls;
+using MethodicCreationLib.ViewModellBase;
+using MethodicDescriptionLib;
+
+namespace MethodicCreationLib.ViewBase
+{
+    /// <summary>
+    /// Interaction logic for viewNamedDescrRecordList.xaml
+    /// </summary>
+    public partial class viewNamedDescrRecordList : UserControl
+    {
+        #region Constructor and Initialization
+        /// <summary>
+        /// Initializes a new instance of the viewNamedDescrRecordList class.
+        /// </summary>
+        public viewNamedDescrRecordList()
+        {
+            InitializeComponent();
+        }
+        #endregion Constructor and Initialization
+    }
+}
