@@ -50,6 +50,14 @@ namespace MethodicCreationLib.BaseViewModels
 
         #region Methods
 
+        public virtual void Initialize(RecordType record, string recordName)
+        {
+            this.record = record;
+            this.recordName = recordName;
+            DisplayName = recordName;
+            OnPropertyChanged("Record");
+        }
+
         protected virtual bool CanClose()
         {
             var isChanged = IsChanged;
@@ -80,6 +88,16 @@ namespace MethodicCreationLib.BaseViewModels
         }
 
         protected abstract bool OnSaveCanExecute(object obj);
+
+        protected virtual void OnSaveExecute(object obj)
+        {
+            record.Save();
+            if (RecordSaved != null)
+                RecordSaved(this, new RecordSavedEventArgs<RecordType>(record));
+            isSaving = true;
+            CloseCommand.Execute(null);
+            isSaving = false;
+        }
 
         #endregion
 

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
 using DataAccess.Entities;
-using DataAccess.Entities.DatabaseClasses;
 using Utilities.MVVM;
 using SubSonic.Repository;
 using CommonLib;
@@ -14,7 +13,6 @@ using System.ComponentModel;
 using SubSonic.Schema;
 using Wintellect.PowerCollections;
 using SubSonic;
-using DataAccess.Classes;
 
 namespace MethodicCreationLib.BaseViewModels
 {
@@ -96,6 +94,25 @@ namespace MethodicCreationLib.BaseViewModels
 			return true;
 		}
 
+		protected void OnRemoveExecute(System.Collections.IEnumerable recordsToRemove)
+		{
+			try
+			{
+				foreach (RecordType rt in recordsToRemove.OfType<RecordType>().ToList())
+				{
+					if (!checkCanDeleteRecord(rt))
+						continue;
+					rt.Delete();
+					records.Remove(rt);
+					editedRecords.Remove(rt);
+				}
+			}
+			catch (Exception e)
+			{
+				new UnknownException(e);
+			}
+		}
+
 		protected bool OnRemoveCanExecute(System.Collections.IEnumerable recordsToRemove)
 		{
 			if (recordsToRemove == null)
@@ -120,6 +137,22 @@ namespace MethodicCreationLib.BaseViewModels
 		protected virtual bool checkRecordsBeforSave(IEnumerable<RecordType> recordsToSave)
 		{
 			return true;
+		}
+
+		protected void OnSaveExecute(object obj)
+		{
+			try
+			{
+				if (!checkRecordsBeforSave(editedRecords))
+					return;
+				foreach (RecordType rt in editedRecords.ToList())
+					rt.Save();
+				editedRecords.Clear();
+			}
+			catch (Exception e)
+			{
+				new UnknownException(e);
+			}
 		}
 
 		protected bool OnSaveCanExecute(object obj)

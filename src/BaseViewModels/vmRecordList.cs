@@ -6,7 +6,6 @@ using DataAccess.Entities;
 using MethodicCreationLib.View;
 using Utilities.DataVirtualization;
 using SubSonic.Repository;
-using DataAccess.Repositories;
 using CommonLib;
 using DataAccess.Providers;
 using Utilities.MVVM;
@@ -131,6 +130,12 @@ namespace MethodicCreationLib.BaseViewModels
                 new UnknownException(e);
             }
         }
+        protected virtual void RemoveRecords(List<RecordType> recordsToRemove)
+        {
+            foreach (RecordType record in recordsToRemove)
+                record.Delete();
+        }
+
         protected virtual bool OnRemoveCanExecute(object obj)
         {
             if (obj == null)

@@ -7,8 +7,6 @@ using ICSharpCode.SharpZipLib.Zip;
 using DataAccess.Entities;
 using CommonLib;
 using DataAccess.Providers;
-using DataAccess.TemplateCommonModel;
-using Utilities.SpecialCollections;
 using System.Xml.Serialization;
 using DataAccess.MethodicExportImport;
 using MethodicDescriptionLib;

@@ -5,11 +5,11 @@ using System.Xml.Serialization;
 using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.Win32;
 using MethodicCreationLib.ViewModel;
-using tables = DataAccess.Entities.DatabaseClasses;
 using DataAccess.Entities;
 using CommonLib;
 using MethodicDescriptionLib;
 using System.Windows;
+using ControlLibrary.Popups;
 
 namespace MethodicCreationLib.MethodicExchange
 {
@@ -53,7 +53,7 @@ namespace MethodicCreationLib.MethodicExchange
             return false;
         }
 
-        public static bool ImportMethodic(string methodicFile)
+        public static bool ImportMethodic(string methodicFile, E_MethodicStatus status = E_MethodicStatus.Analysing)
         {
             try
             {
@@ -66,6 +66,7 @@ namespace MethodicCreationLib.MethodicExchange
                         MethodicDescription methodicDescription = null;
                         FilterFunctionDescription filterDescription = null;
                         List<ZipEntry> readedEntries = new List<ZipEntry>();//все записи, которые прочитали, но не знаем что с ними.
+                        Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
                         while ((entry = zipInputStream.GetNextEntry()) != null)
                         {
                             if (entry.Name == Path.GetFileNameWithoutExtension(methodicFile) + ".xml")
@@ -94,13 +95,15 @@ namespace MethodicCreationLib.MethodicExchange
                             {
                                 if (entry.Name == "FilterFunctions")
                                 {
-                                    filterDescription = ImportFilterFunctionForMethodic(entry.Name, zipInputStream, methodicDescription);
+                                    filterDescription = ImportFilterFunctionForMethodic(entry.Name, zipInputStream, methodicDescription, files);
                                 }
                                 else if (entry.Name == methodicDescription.MethodicCmptGroup.AnalisysTemplate.FileName)
                                 {
+                                    files[entry.Name] = ReadFile(zipInputStream);
                                 }
                                 else if (entry.Name == methodicDescription.ResultCalculationFunction.FileName)
                                 {
+                                    files[entry.Name] = ReadFile(zipInputStream);
                                 }
                                 else if (entry.Name == "Biomaterials")
                                 {
@@ -108,9 +111,11 @@ namespace MethodicCreationLib.MethodicExchange
                                 }
                                 else if (entry.Name == methodicDescription.PrintTemplateFileName1)
                                 {
+                                    files[entry.Name] = ReadFile(zipInputStream);
                                 }
                                 else if (entry.Name == methodicDescription.PrintTemplateFileName2)
                                 {
+                                    files[entry.Name] = ReadFile(zipInputStream);
                                 }
 
                                 if (enumerator.MoveNext())
@@ -124,6 +129,7 @@ namespace MethodicCreationLib.MethodicExchange
                             }
 
                             ControlLibrary.Popups.ProgressBarDialog.Hide();
+                            return ImportMethodic(methodicDescription, filterDescription, files, status);
                         }
                     }
                     //закрываем потоки..
@@ -141,8 +147,50 @@ namespace MethodicCreationLib.MethodicExchange
             return false;
         }
 
-        private static void ImportMethodic(MethodicDescriptionLib.MethodicDescription md)
+        /// <summary>
+        /// Записывает методику. Если методика с таким Id уже есть, спрашивает пользователя, как её импортировать;
+        /// без его подтверждения ничего не пишет.
+        /// </summary>
+        private static bool ImportMethodic(MethodicDescriptionLib.MethodicDescription md, FilterFunctionDescription filter,
+            Dictionary<string, byte[]> files, E_MethodicStatus status)
         {
+            if (Methodic.Exists(o => o.Id == md.Id))
+            {
+                vmMethodicImport dialog = new vmMethodicImport(md, filter);
+                bool confirmed = false;
+                dialog.ImportConfirmed += (s, e) =>
+                {
+                    confirmed = true;
+                    dialog.CloseCommand.Execute(null);
+                };
+                PopupDialog.Show(dialog);
+                if (!confirmed)
+                    return false;
+
+                md.Id = dialog.IsAddMethodicAsNew ? 0 : dialog.LocalMethodic.Id;
+                if (dialog.IsAddMethodicAsNew)
+                    md.ConfigurableParameters.ForEach(p => p.Id = 0);
+                if (dialog.IsAddMethodicGroupAsNew || dialog.MethodicGroupId.HasValue)
+                    md.MethodicGroup.Id = dialog.MethodicGroupId ?? 0;
+                if (dialog.IsAddMethodicCmptGroupAsNew || dialog.MethodicCompatibilityId.HasValue)
+                    md.MethodicCmptGroup.Id = dialog.MethodicCompatibilityId ?? 0;
+                if (dialog.IsAddFilterFunctionAsNew && filter != null)
+                {
+                    filter.Id = 0;
+                    filter.Parameters.ForEach(p => p.Id = 0);
+                }
+            }
+            DataAccess.MethodicExportImport.MethodicExportImport.ImportMethodic(md, filter, files, status);
+            return true;
+        }
+
+        private static byte[] ReadFile(Stream archive)
+        {
+            using (MemoryStream file = new MemoryStream())
+            {
+                archive.CopyTo(file);
+                return file.ToArray();
+            }
         }
 
         private static void ImportBiomaterialsForMethodic(Stream archive, MethodicDescription methodic)
@@ -164,7 +212,8 @@ namespace MethodicCreationLib.MethodicExchange
             }
         }
 
-        private static FilterFunctionDescription ImportFilterFunctionForMethodic(string entryName, Stream archive, MethodicDescription methodic)
+        private static FilterFunctionDescription ImportFilterFunctionForMethodic(string entryName, Stream archive, MethodicDescription methodic,
+            Dictionary<string, byte[]> files)
         {
             if (!methodic.IdFilterFunction.HasValue) return null;
             string outputFolder = Path.Combine(Path.GetTempPath(), "MCTempFilterFunctionsDir");
@@ -184,6 +233,7 @@ namespace MethodicCreationLib.MethodicExchange
                 } while (size > 0);
             }
 
+            FilterFunctionDescription found = null;
             using (var file = new FileStream(outputFilePath, FileMode.Open))
             using (ZipInputStream zipInputStream = new ZipInputStream(file))
             {
@@ -195,13 +245,17 @@ namespace MethodicCreationLib.MethodicExchange
                         XmlSerializer S = new XmlSerializer(typeof(FilterFunctionDescription));
                         FilterFunctionDescription ffd = (FilterFunctionDescription)S.Deserialize(zipInputStream);
                         if (ffd.Id == methodic.IdFilterFunction.Value)
-                            return ffd;
+                            found = ffd;
+                    }
+                    else if (entry.Name == methodic.IdFilterFunction.Value.ToString())
+                    {
+                        files[entry.Name] = ReadFile(zipInputStream);
                     }
                 }
             }
             File.Delete(outputFilePath);
             Directory.Delete(outputFolder, true);
-            return null;
+            return found;
         }
     }
 }

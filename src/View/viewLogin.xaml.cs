@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Input;
 using MethodicCreationLib.ViewModel;
-using DataAccess.Repositories;
 using CommonLib;
 
 namespace MethodicCreationLib.View

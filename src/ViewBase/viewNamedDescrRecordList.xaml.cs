@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using MethodicCreationLib.ViewModellBase;
 using MethodicDescriptionLib;
 
 namespace MethodicCreationLib.ViewBase

@@ -9,7 +9,6 @@ using DataAccess.Providers;
 using System.Collections.ObjectModel;
 using System.Linq.Expressions;
 using DataAccess.Enums;
-using DataAccess.Linq;
 
 namespace MethodicCreationLib.ViewModel
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Utilities.MVVM;
-using DataAccess.BusinessRules;
 using MethodicCreationLib.View;
 using DataAccess.Managers;
 using DataAccess.Entities;

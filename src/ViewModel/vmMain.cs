@@ -13,7 +13,7 @@ using Utilities.MVVM;
 using ControlLibrary.Popups.MessageBox;
 using FunctionsManager.Functions;
 using FunctionsManager.Menu;
-using ControlLibrary.RibbonControls.SourceRibbon;
+using ControlLibrary.RibbonControls;
 
 namespace MethodicCreationLib.ViewModel
 {

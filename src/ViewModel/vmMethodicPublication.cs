@@ -211,7 +211,7 @@ namespace MethodicCreationLib.ViewModel
             }
 
             allmethodics.Refresh();
-            OnPropertyChanged(o => o.Methodics);
+            OnPropertyChanged<vmMethodicPublication>(o => o.Methodics);
         }
 
         /// <summary>
@@ -457,7 +457,7 @@ namespace MethodicCreationLib.ViewModel
             CommonLib.ApplicationLogger.Log("vmMethodicPublication OnMakeMethodicPackageExecute() start refresh methodics");
             allmethodics.Refresh();
             CommonLib.ApplicationLogger.Log("vmMethodicPublication OnMakeMethodicPackageExecute() end refresh methodics");
-            OnPropertyChanged(o => o.Methodics);
+            OnPropertyChanged<vmMethodicPublication>(o => o.Methodics);
             CommonLib.ApplicationLogger.Log("vmMethodicPublication OnMakeMethodicPackageExecute() end");
         }
         

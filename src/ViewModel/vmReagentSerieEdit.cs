@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using DataAccess.Entities;
-using DataAccess.Interfaces;
 using MethodicCreationLib.BaseViewModels;
 using MethodicCreationLib.View;
 using Utilities.MVVM;
@@ -14,7 +13,6 @@ using CommonLib;
 using ControlLibrary.SpecialControls;
 using MethodicDescriptionLib.Publication;
 using MethodicDescriptionLib.Enums;
-using DataAccess.Sql;
 using System.Linq.Expressions;
 
 namespace MethodicCreationLib.ViewModel

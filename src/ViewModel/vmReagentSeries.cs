@@ -79,7 +79,7 @@ namespace MethodicCreationLib.ViewModel
             {
                 this.isInTestingMode = isInTestingMode;
 
-                OnPropertyChanged(o => o.IsInTestingMode);
+                OnPropertyChanged<vmReagentSeries>(o => o.IsInTestingMode);
                 
                 SpecialInitialize(barcodeSize, barcodePrinter);
             }
@@ -122,8 +122,8 @@ namespace MethodicCreationLib.ViewModel
                     methodics = new VirtualizingCollection<Methodic>(new ItemsProvider<Methodic>(m => m.Status == 5 || m.Status == 7));
                 }
 
-                OnPropertyChanged(o => o.Records);
-                OnPropertyChanged(o => o.Methodics);
+                OnPropertyChanged<vmReagentSeries>(o => o.Records);
+                OnPropertyChanged<vmReagentSeries>(o => o.Methodics);
             }
             catch (Exception ex) { UnknownException unknownException = new UnknownException(ex); }
         }
@@ -335,7 +335,7 @@ namespace MethodicCreationLib.ViewModel
 
                     values.Add(new KeyValuePair<string, string>(LocalizationControls.MainLanguage ==
                                                                             ControlLibrary.SpecialControls
-                                                                                .E_VisibleLanguage.Rus
+                                                                                .E_VisibleLanguage.LanguageRu
                                                                                                         ? serieValue.ConfParam.Name1
                                                                                                         : serieValue.ConfParam.Name2, serieValue.Value));
                 }
@@ -360,7 +360,7 @@ namespace MethodicCreationLib.ViewModel
                                      new KeyValuePair<string, string>("Срок годности до: ", SelectedSeie.DateBefore.ToShortDateString()),
                                      new KeyValuePair<string, string>("Методика: ", LocalizationControls.MainLanguage ==
                                                                             ControlLibrary.SpecialControls
-                                                                                .E_VisibleLanguage.Rus
+                                                                                .E_VisibleLanguage.LanguageRu
                                                                                                         ? SelectedSeie.Methodic.Name1
                                                                                                         : SelectedSeie.Methodic.Name2)
                                  };

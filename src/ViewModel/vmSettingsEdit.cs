@@ -74,7 +74,7 @@ namespace MethodicCreationLib.ViewModel
                 if (value!=connectionStringParams)
                 {
                     connectionStringParams = value;
-                    OnPropertyChanged(o=>ConnectionStringParams);
+                    OnPropertyChanged<vmSettingsEdit>(o=>ConnectionStringParams);
                     Changes = true;
                 }                
             }

@@ -43,7 +43,7 @@ namespace MethodicCreationLib.ViewModel
             set
             {
                 selectedSpecial = value;
-                OnPropertyChanged(o => o.SelectionMethodicList);
+                OnPropertyChanged<vmSpecialMethodicPasswordList>(o => o.SelectionMethodicList);
             }
         }
 
@@ -64,7 +64,7 @@ namespace MethodicCreationLib.ViewModel
                     newSpecialMethodic.DeployPassword = newSpecialMethodic.Id.ToString();
                     newSpecialMethodic.Save();
                     Entities.Add(newSpecialMethodic);
-                    OnPropertyChanged(o => o.Entities);
+                    OnPropertyChanged<vmSpecialMethodicPasswordList>(o => o.Entities);
                 });
 
             RemoveCommand = new ObjectRelayCommand(a =>
@@ -80,7 +80,7 @@ namespace MethodicCreationLib.ViewModel
                     {
                         Entities.Remove(specialMethodic);
                     }
-                    OnPropertyChanged(o => o.Entities);
+                    OnPropertyChanged<vmSpecialMethodicPasswordList>(o => o.Entities);
                 },
                 a => SelectedSpecialList.Count > 0);
 
@@ -137,7 +137,7 @@ namespace MethodicCreationLib.ViewModel
                                     addItem.Save();
                                 }
                             }
-                            OnPropertyChanged(o => o.SelectionMethodicList);
+                            OnPropertyChanged<vmSpecialMethodicPasswordList>(o => o.SelectionMethodicList);
                         };
                     PopupDialog.Show(dialog);
                 }, a => SelectedSpecial != null);

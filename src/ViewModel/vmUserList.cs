@@ -9,7 +9,7 @@ using Utilities.DataVirtualization;
 
 namespace MethodicCreationLib.ViewModel
 {
-    public class vmUserList<T, V> : vmRecordList<User, viewUserList, T, V> where T : vmUserRecordEdit<V>, new()
+    public class vmUserList<T, V> : vmRecordList<User, viewUsers, T, V> where T : vmUserRecordEdit<V>, new()
         where V : FrameworkElement, new()
     {
         private E_UserSystem _userSystem;

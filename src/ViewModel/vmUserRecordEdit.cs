@@ -6,7 +6,6 @@ using MethodicCreationLib.View;
 using DataAccess.Entities;
 using Utilities;
 using DataAccess.Enums;
-using DataAccess.Linq;
 
 namespace MethodicCreationLib.ViewModel
 {

@@ -197,7 +197,7 @@ namespace SubSonic.Query
             if (constant != null)
                 return constant.Value;
             MemberExpression member = e as MemberExpression;
-            if (member != null)
+            if (member != null && (member.Expression == null || Nullable.GetUnderlyingType(member.Expression.Type) == null))
             {
                 object target = member.Expression == null ? null : Evaluate(member.Expression);
                 FieldInfo field = member.Member as FieldInfo;

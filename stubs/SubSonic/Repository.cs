@@ -42,17 +42,21 @@ namespace SubSonic.Repository
         }
 
         /// <summary>
-        /// Inserts the item's columns that have a value (the others take the table's defaults); returns the new Id.
+        /// Inserts the item's columns that have a value (the others take the table's defaults); an Id other than 0
+        /// is kept. Returns the row's Id.
         /// </summary>
         public object Add(T item)
         {
             List<object> arguments = new List<object>();
             List<string> names = new List<string>();
             List<string> values = new List<string>();
-            foreach (PropertyInfo column in Mapping.Columns(typeof(T)).Where(c => !Mapping.IsId(c)))
+            long id = 0;
+            foreach (PropertyInfo column in Mapping.Columns(typeof(T)))
             {
                 object value = column.GetValue(item, null);
-                if (value == null)
+                if (Mapping.IsId(column))
+                    id = Convert.ToInt64(value);
+                if (value == null || (Mapping.IsId(column) && id == 0))
                     continue;
                 names.Add(Mapping.Quote(column.Name));
                 values.Add(Mapping.Argument(value, arguments));
@@ -61,7 +65,10 @@ namespace SubSonic.Repository
                 Mapping.Quote(typeof(T).Name), string.Join(", ", names), string.Join(", ", values));
             using (DbConnection connection = provider.CreateConnection())
             using (DbCommand command = Mapping.Command(connection, sql, arguments))
-                return Convert.ToInt64(command.ExecuteScalar());
+            {
+                long inserted = Convert.ToInt64(command.ExecuteScalar());
+                return id != 0 ? id : inserted;
+            }
         }
 
         public void Update(T item)

@@ -1,0 +1,42 @@
+using System.Windows.Controls;
+using DataAccess.Entities;
+using MethodicCreationLib.ViewModel;
+
+namespace MethodicCreationLib.View
+{
+    /// <summary>
+    /// Interaction logic for viewSpecialMethodicPasswordList.xaml
+    /// </summary>
+    public partial class viewSpecialMethodicPasswordList : UserControl
+    {
+        public viewSpecialMethodicPasswordList()
+        {
+            InitializeComponent();
+        }
+
+        private vmSpecialMethodicPasswordList Manager
+        {
+            get { return (vmSpecialMethodicPasswordList)DataContext; }
+        }
+
+        private void dgSpecials_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            Manager.SelectedSpecialList.Clear();
+            foreach (SpecialMethodic specialMethodic in dgSpecials.SelectedItems)
+                Manager.SelectedSpecialList.Add(specialMethodic);
+        }
+
+        private void dgSpecials_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
+        {
+            Manager.BeginEdit();
+        }
+
+        private void dgSpecials_RowEditEnding(object sender, DataGridRowEditEndingEventArgs e)
+        {
+            if (e.EditAction == DataGridEditAction.Commit)
+                Manager.CommitEdit();
+            else
+                Manager.CancelEdit();
+        }
+    }
+}
