@@ -81,5 +81,25 @@ namespace Tests
         {
             return (T)new XmlSerializer(typeof(T)).Deserialize(new MemoryStream(xml));
         }
+
+        /// <summary>
+        /// Exports the methodic through MethodicExport and reads the file back: its description (with its biomaterials),
+        /// its filter function and the files it carries, by entry name.
+        /// </summary>
+        public static MethodicDescription ExportAndRead(Methodic methodic, out FilterFunctionDescription filter, out Dictionary<string, byte[]> files)
+        {
+            string file = Path.Combine(Path.GetTempPath(), methodic.Id + ".mca");
+            if (!MethodicCreationLib.MethodicExchange.MethodicExport.ExportMethodic(methodic, file))
+                throw new IOException("export failed");
+            using (FileStream stream = System.IO.File.OpenRead(file))
+                files = Entries(stream);
+            System.IO.File.Delete(file);
+            MethodicDescription md = Read<MethodicDescription>(files[methodic.Id + ".xml"]);
+            md.Biomaterials.AddRange(Read<List<BiomaterialDescription>>(files["Biomaterials"]).Where(b => md.BiomaterialIds.Contains(b.Id)));
+            Dictionary<string, byte[]> filterEntries = Entries(new MemoryStream(files["FilterFunctions"]));
+            filter = Read<FilterFunctionDescription>(filterEntries[md.IdFilterFunction + ".xml"]);
+            files[md.IdFilterFunction.ToString()] = filterEntries[md.IdFilterFunction.ToString()];
+            return md;
+        }
     }
 }
