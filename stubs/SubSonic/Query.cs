@@ -177,18 +177,18 @@ namespace SubSonic.Query
             return "(" + Write(e.Left, arguments) + " " + op + " " + Write(e.Right, arguments) + ")";
         }
 
+        /// <summary>
+        /// A side that is null where the query runs (written as NULL) is compared with IS / IS NOT.
+        /// </summary>
         private static string Compare(Expression left, Expression right, string op, string nullOp, List<object> arguments)
         {
-            if (IsNull(right))
-                return "(" + Write(left, arguments) + " " + nullOp + " NULL)";
-            if (IsNull(left))
-                return "(" + Write(right, arguments) + " " + nullOp + " NULL)";
-            return "(" + Write(left, arguments) + " " + op + " " + Write(right, arguments) + ")";
-        }
-
-        private static bool IsNull(Expression e)
-        {
-            return !ParameterFinder.Uses(e) && Evaluate(e) == null;
+            string l = Write(left, arguments);
+            string r = Write(right, arguments);
+            if (r == "NULL")
+                return "(" + l + " " + nullOp + " NULL)";
+            if (l == "NULL")
+                return "(" + r + " " + nullOp + " NULL)";
+            return "(" + l + " " + op + " " + r + ")";
         }
 
         private static object Evaluate(Expression e)
