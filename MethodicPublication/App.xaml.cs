@@ -58,8 +58,13 @@ namespace MethodicPublication
             users.Items.Add(Item<vmUserList<vmConstructorUserEdit, viewConstructorUserEdit>>("Разработчики методик",
                 () => new vmUserList<vmConstructorUserEdit, viewConstructorUserEdit>(E_UserSystem.Methodics)));
             UserMenuSubGroup program = new UserMenuSubGroup("Программа");
-            program.Items.Add(Item<vmSettingsEdit>("Настройки",
-                () => new vmSettingsEdit(ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None), settings)));
+            program.Items.Add(Item<vmSettingsEdit>("Настройки", () =>
+            {
+                // Отмена в настройках перечитывает их и опустошает PropertyValues, которые читает vmSettingsEdit:
+                // чтение одной настройки загружает их все
+                string loaded = settings.DbConnectionString;
+                return new vmSettingsEdit(ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None), settings);
+            }));
             program.Items.Add(new UserMenuItem("Выход", new CustomActionVisualFunction(() => Current.Shutdown())));
 
             UserMenuGroup main = new UserMenuGroup("Публикация методик");

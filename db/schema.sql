@@ -10,7 +10,8 @@ CREATE TABLE `FilterFunctionParameter` (`Id` BIGINT AUTO_INCREMENT PRIMARY KEY, 
 CREATE TABLE `SpecialMethodic` (`Id` BIGINT AUTO_INCREMENT PRIMARY KEY, `Name` VARCHAR(255), `DeployPassword` VARCHAR(255));
 CREATE TABLE `Methodic` (`Id` BIGINT AUTO_INCREMENT PRIMARY KEY, `Name1` VARCHAR(255), `Name2` VARCHAR(255),
     `Status` INT NOT NULL DEFAULT 0, `LastStatusChangeDate` DATETIME, `IdMethodicGroup` BIGINT NOT NULL,
-    `IdMethodicCmptGroup` BIGINT NOT NULL, `IdResource` BIGINT, `IdFilterFunction` BIGINT, `IdSpecial` BIGINT);
+    `IdMethodicCmptGroup` BIGINT NOT NULL, `IdResource` BIGINT, `IdFilterFunction` BIGINT, `IdSpecial` BIGINT,
+    FOREIGN KEY (`IdSpecial`) REFERENCES `SpecialMethodic` (`Id`) ON DELETE SET NULL);
 CREATE TABLE `ResultCalculationFunction` (`Id` BIGINT AUTO_INCREMENT PRIMARY KEY, `IdMethodic` BIGINT NOT NULL, `IdResource` BIGINT);
 CREATE TABLE `Biomaterial` (`Id` BIGINT AUTO_INCREMENT PRIMARY KEY, `Name1` VARCHAR(255), `Name2` VARCHAR(255),
     `Designation` VARCHAR(255), `SystemType` INT NOT NULL DEFAULT 0);

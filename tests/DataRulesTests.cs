@@ -130,5 +130,20 @@ namespace Tests
             Assert.Contains(new ItemsProvider<notspecialmethodicsbygroup>(o => o.IdSpecial == -1 || o.IdSpecial == special.Id).FetchRange(0, 1000),
                 m => m.Id == methodic.Id && m.GroupName == "Conditions group");
         }
+
+        [Fact]
+        public void RemovingASpecialMethodicLeavesItsMethodicsFreeToAssign()
+        {
+            Methodic methodic = Sample.CreateMethodic("Freed");
+            SpecialMethodic special = new SpecialMethodic { Name = "Removed special" };
+            special.Save();
+            methodic.IdSpecial = special.Id;
+            methodic.Save();
+
+            special.Delete();
+
+            Assert.Null(Methodic.SingleOrDefault(o => o.Id == methodic.Id).IdSpecial);
+            Assert.Equal(-1, notspecialmethodicsbygroup.SingleOrDefault(o => o.Id == methodic.Id).IdSpecial);
+        }
     }
 }

@@ -212,6 +212,8 @@ namespace MethodicCreationLib.BaseViewModels
             try
             {
                 RestorePreviousContent();
+                // редактор правил запись самого списка: без сохранения в списке остались бы несохранённые значения
+                records.Refresh();
             }
             catch (Exception ex)
             {

@@ -167,8 +167,10 @@ namespace MethodicCreationLib.MethodicExchange
                 if (!confirmed)
                     return false;
 
+                long fileMethodicId = md.Id;
                 md.Id = dialog.IsAddMethodicAsNew ? 0 : dialog.LocalMethodic.Id;
-                if (dialog.IsAddMethodicAsNew)
+                // Id параметров файла принадлежат методике с Id файла: под другим Id это новые записи
+                if (md.Id != fileMethodicId)
                     md.ConfigurableParameters.ForEach(p => p.Id = 0);
                 if (dialog.IsAddMethodicGroupAsNew || dialog.MethodicGroupId.HasValue)
                     md.MethodicGroup.Id = dialog.MethodicGroupId ?? 0;

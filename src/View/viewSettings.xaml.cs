@@ -27,6 +27,8 @@ namespace MethodicCreationLib.View
             {
                 pbPassword.Password = mgr.ConnectionStringParams.Password;
                 pbPasswordConfirm.Password = mgr.ConnectionStringParams.Password;
+                // пустой пароль в пустом поле не вызывает PasswordChanged: поля только что заполнены одним паролем
+                mgr.PasswordConfirmOk = true;
             }
         }
 

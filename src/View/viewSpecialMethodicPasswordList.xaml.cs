@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Controls;
 using DataAccess.Entities;
 using MethodicCreationLib.ViewModel;
@@ -34,7 +35,11 @@ namespace MethodicCreationLib.View
         private void dgSpecials_RowEditEnding(object sender, DataGridRowEditEndingEventArgs e)
         {
             if (e.EditAction == DataGridEditAction.Commit)
-                Manager.CommitEdit();
+            {
+                // значения строки попадают в запись только после этого события: сохраняем запись, когда они уже в ней
+                SpecialMethodic edited = (SpecialMethodic)e.Row.Item;
+                Dispatcher.BeginInvoke(new Action(() => Manager.CommitEdit(edited)));
+            }
             else
                 Manager.CancelEdit();
         }

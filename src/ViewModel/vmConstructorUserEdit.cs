@@ -22,6 +22,8 @@ namespace MethodicCreationLib.ViewModel
         public vmConstructorUserEdit()
             : base()
         {
+            // группы пишутся только для сохранённой учётной записи
+            RecordSaved += (sender, e) => ReplaceGroups();
         }
 
         #region FIELDS
@@ -52,10 +54,8 @@ namespace MethodicCreationLib.ViewModel
                 }
             }
         }
-        protected override void OnSaveExecute(object obj)
+        private void ReplaceGroups()
         {
-            base.OnSaveExecute(obj);
-
             //заменяем связки групп
             UserMethodicGroup.Delete(o => o.IdUser == record.Id);
 

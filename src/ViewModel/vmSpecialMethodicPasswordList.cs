@@ -169,9 +169,9 @@ namespace MethodicCreationLib.ViewModel
             SelectedSpecial.CancelEdit();
         }
 
-        internal void CommitEdit()
+        internal void CommitEdit(SpecialMethodic edited)
         {
-            SelectedSpecial.EndEdit();
+            edited.EndEdit();
         }
     }
 }
