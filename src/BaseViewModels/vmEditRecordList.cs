@@ -178,8 +178,11 @@ namespace MethodicCreationLib.BaseViewModels
 				{
 					var id = removedRecord.Id;
 					records.Remove(removedRecord);
+					if (id == 0)
+						continue;
 					restored = new RecordType();
 					rtRepository.Load(restored, o => o.Id == id);
+					restored.PropertyChanged += new PropertyChangedEventHandler(record_PropertyChanged);
 					records.Add(restored);
 				}
 				editedRecords.Clear();

@@ -95,6 +95,7 @@ namespace MethodicCreationLib.MethodicExchange
             }
             catch (Exception ex)
             {
+                new UnknownException(ex);
                 File.Delete(filePath);
                 return false;
             }
@@ -126,31 +127,37 @@ namespace MethodicCreationLib.MethodicExchange
 
         public static void ExportFilterFunctions(ZipOutputStream archive, string tempFolderPath, IEnumerable<FilterFunction> filterFunctions)
         {
-            string tmpArchivePath = Path.Combine(tempFolderPath, "tmp.tmp");
+            string tmpArchivePath = Path.Combine(tempFolderPath, Path.GetRandomFileName());
 
-            using (FileStream filterFunctionsStream = new FileStream(tmpArchivePath, FileMode.Create))
-            using (ZipOutputStream zipStream = new ZipOutputStream(filterFunctionsStream))
+            try
             {
-                foreach (FilterFunction ff in filterFunctions)
+                using (FileStream filterFunctionsStream = new FileStream(tmpArchivePath, FileMode.Create))
+                using (ZipOutputStream zipStream = new ZipOutputStream(filterFunctionsStream))
                 {
-                    ExportFilterFunction(zipStream, ff);
+                    foreach (FilterFunction ff in filterFunctions)
+                    {
+                        ExportFilterFunction(zipStream, ff);
+                    }
+                }
+
+                using (FileStream filterFunctionsStream = new FileStream(tmpArchivePath, FileMode.Open))
+                {
+                    ZipEntry entry = new ZipEntry("FilterFunctions");
+                    archive.PutNextEntry(entry);
+
+                    int readBytesCount;
+                    byte[] bytes = new byte[2048];
+                    do
+                    {
+                        readBytesCount = filterFunctionsStream.Read(bytes, 0, bytes.Length);
+                        archive.Write(bytes, 0, readBytesCount);
+                    } while (readBytesCount > 0);
                 }
             }
-
-            using (FileStream filterFunctionsStream = new FileStream(tmpArchivePath, FileMode.Open))
+            finally
             {
-                ZipEntry entry = new ZipEntry("FilterFunctions");
-                archive.PutNextEntry(entry);
-
-                int readBytesCount;
-                byte[] bytes = new byte[2048];
-                do
-                {
-                    readBytesCount = filterFunctionsStream.Read(bytes, 0, bytes.Length);
-                    archive.Write(bytes, 0, readBytesCount);
-                } while (readBytesCount > 0);
+                File.Delete(tmpArchivePath);
             }
-            File.Delete(tmpArchivePath);
         }
 
         private static void ExportFilterFunction(ZipOutputStream filterFunctionsArchive, FilterFunction filterFunction)

@@ -66,6 +66,7 @@ namespace MethodicCreationLib.MethodicExchange
                         MethodicDescription methodicDescription = null;
                         FilterFunctionDescription filterDescription = null;
                         List<ZipEntry> readedEntries = new List<ZipEntry>();//все записи, которые прочитали, но не знаем что с ними.
+                        Dictionary<ZipEntry, byte[]> readedData = new Dictionary<ZipEntry, byte[]>();//их содержимое
                         Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
                         while ((entry = zipInputStream.GetNextEntry()) != null)
                         {
@@ -78,6 +79,7 @@ namespace MethodicCreationLib.MethodicExchange
                                 break;
                             }
                             readedEntries.Add(entry);
+                            readedData[entry] = ReadFile(zipInputStream);
                         }
 
                         if (methodicDescription != null)
@@ -93,29 +95,30 @@ namespace MethodicCreationLib.MethodicExchange
                             }
                             while (entry != null)
                             {
+                                Stream source = readedData.ContainsKey(entry) ? new MemoryStream(readedData[entry]) : (Stream)zipInputStream;
                                 if (entry.Name == "FilterFunctions")
                                 {
-                                    filterDescription = ImportFilterFunctionForMethodic(entry.Name, zipInputStream, methodicDescription, files);
+                                    filterDescription = ImportFilterFunctionForMethodic(entry.Name, source, methodicDescription, files);
                                 }
                                 else if (entry.Name == methodicDescription.MethodicCmptGroup.AnalisysTemplate.FileName)
                                 {
-                                    files[entry.Name] = ReadFile(zipInputStream);
+                                    files[entry.Name] = ReadFile(source);
                                 }
                                 else if (entry.Name == methodicDescription.ResultCalculationFunction.FileName)
                                 {
-                                    files[entry.Name] = ReadFile(zipInputStream);
+                                    files[entry.Name] = ReadFile(source);
                                 }
                                 else if (entry.Name == "Biomaterials")
                                 {
-                                    ImportBiomaterialsForMethodic(zipInputStream, methodicDescription);
+                                    ImportBiomaterialsForMethodic(source, methodicDescription);
                                 }
                                 else if (entry.Name == methodicDescription.PrintTemplateFileName1)
                                 {
-                                    files[entry.Name] = ReadFile(zipInputStream);
+                                    files[entry.Name] = ReadFile(source);
                                 }
                                 else if (entry.Name == methodicDescription.PrintTemplateFileName2)
                                 {
-                                    files[entry.Name] = ReadFile(zipInputStream);
+                                    files[entry.Name] = ReadFile(source);
                                 }
 
                                 if (enumerator.MoveNext())

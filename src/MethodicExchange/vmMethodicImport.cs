@@ -41,7 +41,7 @@ namespace MethodicCreationLib.MethodicExchange
             }
             else
             {
-                existingMethodic = Methodic.SingleOrDefault(o => o.Id == methodicToImport.Id);
+                existingMethodic = Methodic.SingleOrDefault(o => o.Name1 == methodicToImport.Name1);
             }
 
             localMethodic = existingMethodic;

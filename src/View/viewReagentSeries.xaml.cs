@@ -34,6 +34,8 @@ namespace MethodicCreationLib.View
             do
             {
                 number =ControlLibrary.Popups.EditBoxes.EditBoxBase<ControlLibrary.Popups.EditBoxes.EditBoxView>.ShowWithTitle("Введите количество комплектов наклеек");
+                if (number == null)
+                    return;
             }while(String.IsNullOrEmpty(number) || !Int32.TryParse(number, out copyNumber));
             if (copyNumber > 0)
                 ((vmReagentSeries)DataContext).PrintSerieTubeBarcodes(copyNumber);

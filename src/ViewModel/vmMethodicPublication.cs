@@ -356,7 +356,7 @@ namespace MethodicCreationLib.ViewModel
         protected void OnMakeMethodicStatusArchiveExecute(IEnumerable methodics)
         {
             // перемещать в архив можно только публикуемые методики
-            changeStatus(methodics, E_MethodicStatus.Archive);
+            changeStatus(methodics.OfType<Methodic>().Where(m => m.Status == (int)E_MethodicStatus.AllowedToUse), E_MethodicStatus.Archive);
         }
 
         /// <summary>

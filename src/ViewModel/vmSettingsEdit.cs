@@ -120,7 +120,7 @@ namespace MethodicCreationLib.ViewModel
             }
             catch(Exception e)
             {
-                
+                new UnknownException(e);
             }
  
             try
