@@ -201,8 +201,7 @@ namespace MethodicCreationLib.MethodicExchange
         private static void ImportBiomaterialsForMethodic(Stream archive, MethodicDescription methodic)
         {
             XmlSerializer S = new XmlSerializer(typeof(List<MethodicDescriptionLib.BiomaterialDescription>));
-            List<MethodicDescriptionLib.BiomaterialDescription> list = null;
-            list = (List<MethodicDescriptionLib.BiomaterialDescription>)S.Deserialize(archive);
+            List<MethodicDescriptionLib.BiomaterialDescription> list = (List<MethodicDescriptionLib.BiomaterialDescription>)S.Deserialize(archive);
             Dictionary<long, MethodicDescriptionLib.BiomaterialDescription> dict = new Dictionary<long, MethodicDescriptionLib.BiomaterialDescription>();
             foreach (var bd in list)
             {

@@ -101,11 +101,11 @@ namespace MethodicCreationLib.ViewModel
                         var values = new BarcodeValue[ConfParamValues.Count() + 3];
                         Int32 cnt = 0;
                         foreach(var v in this.ConfParamValues) {
-                            values[cnt++] = new BarcodeValue((Object)double.Parse(v.Value));
+                            values[cnt++] = new BarcodeValue(double.Parse(v.Value));
                         }
                         values[cnt++] = new BarcodeValue(DateTime.Today);
                         values[cnt++] = new BarcodeValue(record.Serie);
-                        values[cnt] = new BarcodeValue((Int64)1, BarcodeValueSystemType.LASystemVersionNumber);
+                        values[cnt] = new BarcodeValue(1, BarcodeValueSystemType.LASystemVersionNumber);
                         String res = String.Empty;
                         foreach(var ss in this.barcodeConf.GenerateBarcodesAlt(values)) {
                             res = ss;

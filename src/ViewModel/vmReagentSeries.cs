@@ -65,7 +65,7 @@ namespace MethodicCreationLib.ViewModel
         /// <param name="barcodeSize">Размер штрих-кода.</param>
         /// <param name="barcodePrinter">Выбранный принтер штрих-кодов.</param>
         public vmReagentSeries(int barcodeSize, string barcodePrinter)
-        { try { SpecialInitialize(barcodeSize, barcodePrinter); } catch (Exception ex) { UnknownException unknownException = new UnknownException(ex); } }
+        { try { SpecialInitialize(barcodeSize, barcodePrinter); } catch (Exception ex) { new UnknownException(ex); } }
 
         /// <summary>
         /// Конструктор модели.
@@ -83,7 +83,7 @@ namespace MethodicCreationLib.ViewModel
                 
                 SpecialInitialize(barcodeSize, barcodePrinter);
             }
-            catch (Exception ex) { UnknownException unknownException = new UnknownException(ex); }
+            catch (Exception ex) { new UnknownException(ex); }
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace MethodicCreationLib.ViewModel
                 OnPropertyChanged<vmReagentSeries>(o => o.Records);
                 OnPropertyChanged<vmReagentSeries>(o => o.Methodics);
             }
-            catch (Exception ex) { UnknownException unknownException = new UnknownException(ex); }
+            catch (Exception ex) { new UnknownException(ex); }
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace MethodicCreationLib.ViewModel
                     return true;
                 }
             }
-            catch (Exception ex) { UnknownException unknownException = new UnknownException(ex); }
+            catch (Exception ex) { new UnknownException(ex); }
             return false;
         }
 
@@ -168,7 +168,7 @@ namespace MethodicCreationLib.ViewModel
                     if (m.Status == 5 || m.Status==3 || m.Status == 7) return true;
                 }
             }
-            catch (Exception ex) { UnknownException unknownException = new UnknownException(ex); }
+            catch (Exception ex) { new UnknownException(ex); }
             return false;
         }
 
@@ -188,7 +188,7 @@ namespace MethodicCreationLib.ViewModel
 
                 Edit(serie);
             }
-            catch (Exception ex) { UnknownException unknownException = new UnknownException(ex); }
+            catch (Exception ex) { new UnknownException(ex); }
         }
 
         /// <summary>
@@ -235,7 +235,7 @@ namespace MethodicCreationLib.ViewModel
                     return true;
                 }
             }
-            catch (Exception ex) { UnknownException unknownException = new UnknownException(ex); }
+            catch (Exception ex) { new UnknownException(ex); }
             return false;
         }
 
@@ -271,7 +271,7 @@ namespace MethodicCreationLib.ViewModel
             {
                 base.OnRemoveExecute(obj);
             }
-            catch (Exception ex) { UnknownException unknownException = new UnknownException(ex); }
+            catch (Exception ex) { new UnknownException(ex); }
         }
 
 
