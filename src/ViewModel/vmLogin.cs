@@ -87,7 +87,7 @@ namespace MethodicCreationLib.ViewModel
         /// </summary>
         public event EventHandler<LoginSucceedEventArgs> LoginSucceed;
 
-        #region Methodic Save
+        #region Login
         /// <summary>
         /// Gets the LoginCommand.
         /// </summary>
@@ -144,7 +144,7 @@ namespace MethodicCreationLib.ViewModel
         {
             return !(String.IsNullOrEmpty(login) || String.IsNullOrEmpty(password));
         }
-        #endregion Methodic Save
+        #endregion Login
 
         #region Fields (4)
 

@@ -305,13 +305,13 @@ namespace MethodicCreationLib.ViewModel
         /// <returns>Можно ли выводить документ (Напечатать занруски штрихкодом)</returns>
         public bool CanPrintSerieDoc()
         {
-            return SelectedSeie != null;
+            return SelectedSerie != null;
         }
 
         /// <summary>
         /// Получает или задает выбранную серию.
         /// </summary>
-        public ReagentSerie SelectedSeie
+        public ReagentSerie SelectedSerie
         {
             get;
             set;
@@ -327,9 +327,9 @@ namespace MethodicCreationLib.ViewModel
                 List<KeyValuePair<string, string>> values = new List<KeyValuePair<string, string>>()
                                                                 {new KeyValuePair<string, string>("Параметр", "Значение")};
 
-                BarcodeValue[] barcodeValues = new BarcodeValue[SelectedSeie.SerieValues.Count() + 3];
+                BarcodeValue[] barcodeValues = new BarcodeValue[SelectedSerie.SerieValues.Count() + 3];
                 int i = 0;
-                foreach (SerieValue serieValue in SelectedSeie.SerieValues)
+                foreach (SerieValue serieValue in SelectedSerie.SerieValues)
                 {
                     barcodeValues[i++] = new BarcodeValue(Double.Parse(serieValue.Value));
 
@@ -340,9 +340,9 @@ namespace MethodicCreationLib.ViewModel
                                                                                                         : serieValue.ConfParam.Name2, serieValue.Value));
                 }
 
-                barcodeValues[i++] = new BarcodeValue(SelectedSeie.DateBefore);
-                barcodeValues[i++] = new BarcodeValue(SelectedSeie.Serie);
-                barcodeValues[i] = new BarcodeValue(SelectedSeie.IdMethodic, MethodicDescriptionLib.Enums.BarcodeValueSystemType.ReagentSerie);
+                barcodeValues[i++] = new BarcodeValue(SelectedSerie.DateBefore);
+                barcodeValues[i++] = new BarcodeValue(SelectedSerie.Serie);
+                barcodeValues[i] = new BarcodeValue(SelectedSerie.IdMethodic, MethodicDescriptionLib.Enums.BarcodeValueSystemType.ReagentSerie);
 
 
 
@@ -356,18 +356,18 @@ namespace MethodicCreationLib.ViewModel
                 printBarcodes.WordPrints print = new printBarcodes.WordPrints();
                 var header = new List<KeyValuePair<string, string>>()
                                  {
-                                     new KeyValuePair<string, string>("Серия: ", SelectedSeie.Serie),
-                                     new KeyValuePair<string, string>("Срок годности до: ", SelectedSeie.DateBefore.ToShortDateString()),
+                                     new KeyValuePair<string, string>("Серия: ", SelectedSerie.Serie),
+                                     new KeyValuePair<string, string>("Срок годности до: ", SelectedSerie.DateBefore.ToShortDateString()),
                                      new KeyValuePair<string, string>("Методика: ", LocalizationControls.MainLanguage ==
                                                                             ControlLibrary.SpecialControls
                                                                                 .E_VisibleLanguage.LanguageRu
-                                                                                                        ? SelectedSeie.Methodic.Name1
-                                                                                                        : SelectedSeie.Methodic.Name2)
+                                                                                                        ? SelectedSerie.Methodic.Name1
+                                                                                                        : SelectedSerie.Methodic.Name2)
                                  };
 
-                if (SelectedSeie.Methodic.MethodicCmptGroup != null && SelectedSeie.Methodic.MethodicCmptGroup.AnalisysTemplate != null)
+                if (SelectedSerie.Methodic.MethodicCmptGroup != null && SelectedSerie.Methodic.MethodicCmptGroup.AnalisysTemplate != null)
                 {
-                    header.Add(new KeyValuePair<string, string>("Прибор: ", SelectedSeie.Methodic.MethodicCmptGroup.AnalisysTemplate.DeviceModelName));
+                    header.Add(new KeyValuePair<string, string>("Прибор: ", SelectedSerie.Methodic.MethodicCmptGroup.AnalisysTemplate.DeviceModelName));
                 }
 
                 print.PrintBarcodes(header, values, barcodes, "Параметры:", "Штрих-коды:");
@@ -383,7 +383,7 @@ namespace MethodicCreationLib.ViewModel
         {
             try
             {
-                List<KeyValuePair<string, string>> reagentBarcodes = SelectedSeie.Methodic.Reagents.ToDictionary(o => string.Format("{0}#{1}#{2}", o.Name1, o.Designation, SelectedSeie.Serie), o => o.Name1).ToList();
+                List<KeyValuePair<string, string>> reagentBarcodes = SelectedSerie.Methodic.Reagents.ToDictionary(o => string.Format("{0}#{1}#{2}", o.Name1, o.Designation, SelectedSerie.Serie), o => o.Name1).ToList();
 
                 Epl2Printer.Epl2LanguagePrinter printer = new Epl2Printer.Epl2LanguagePrinter();
                 printer.Initialize(barcodeConf.BarcodePrinter);
