@@ -90,7 +90,7 @@ namespace MethodicCreationLib.ViewModel
             List<DataAccess.Entities.Methodic> methodics = new List<Methodic>();
             foreach (var oMethodic in methodicsToExport)
             {
-                if (((DataAccess.Entities.Methodic)oMethodic).Status < 2)
+                if (((DataAccess.Entities.Methodic)oMethodic).Status < (int)E_MethodicStatus.Analysing)
                     continue;
                 methodics.Add((DataAccess.Entities.Methodic)oMethodic);
             }
@@ -272,7 +272,7 @@ namespace MethodicCreationLib.ViewModel
             {
                 if (m != null)
                 {
-                    if (status == E_MethodicStatus.Publish && m.Status == 7)
+                    if (status == E_MethodicStatus.Publish && m.Status == (int)E_MethodicStatus.Repair)
                         continue;
 
                     m.Status = (int)status;

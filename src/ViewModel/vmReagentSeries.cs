@@ -119,7 +119,7 @@ namespace MethodicCreationLib.ViewModel
                     records = new VirtualizingCollection<ReagentSerie>(new ItemsProvider<ReagentSerie>(o => o.IsTestSerie == 0 && o.IdMethodic == selectedMethodicId));
 
                     // выбираем методики со статусом "Утвержден"(5) и "На пересмотра"(7)
-                    methodics = new VirtualizingCollection<Methodic>(new ItemsProvider<Methodic>(m => m.Status == 5 || m.Status == 7));
+                    methodics = new VirtualizingCollection<Methodic>(new ItemsProvider<Methodic>(m => m.Status == (int)E_MethodicStatus.AllowedToUse || m.Status == (int)E_MethodicStatus.Repair));
                 }
 
                 OnPropertyChanged<vmReagentSeries>(o => o.Records);
@@ -165,7 +165,7 @@ namespace MethodicCreationLib.ViewModel
                     if (isInTestingMode) return true;
 
                     //  Статус  «Утверждено» или «На пересмотре» или «Модернизировано»
-                    if (m.Status == 5 || m.Status==3 || m.Status == 7) return true;
+                    if (m.Status == (int)E_MethodicStatus.AllowedToUse || m.Status==3 || m.Status == (int)E_MethodicStatus.Repair) return true;
                 }
             }
             catch (Exception ex) { new UnknownException(ex); }
