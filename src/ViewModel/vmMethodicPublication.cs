@@ -62,7 +62,7 @@ namespace MethodicCreationLib.ViewModel
         #region Properties (5)
 
         /// <summary>
-        /// Gets the export product command.
+        /// Gets the export methodic command.
         /// </summary>
         public RelayCommand<IEnumerable> ExportMethodicCommand
         {
@@ -70,7 +70,7 @@ namespace MethodicCreationLib.ViewModel
         }
 
         /// <summary>
-        /// A predicate to determine if the ExportProductCommand can execute.
+        /// A predicate to determine if the ExportMethodicCommand can execute.
         /// </summary>
         /// <param name="o">An object used by the predicate. If it is null, it always returns false.</param>
         /// <returns>True if the collection is not empty, otherwise false.</returns>
